@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Baidu.VR.LitJson;
+using LitJson;
 using Baidu.VR;
 
 /// <summary>
@@ -127,10 +127,10 @@ public class VRX : Singleton2<VRX>
         else
         if (action == "set volume")
         {
-            // No TaskFinished here: SetVolume finishes the task itself, and only when the payload
-            // carries an integer volume. Any other payload leaves the task unfinished and blocks
-            // the queue.
-            AddTask(VRXTaskType.Queue, delegate (uint uId) { SetVolume(data, uId); });
+            // Finished like the others: a payload without an integer volume changes nothing and
+            // does not hold the queue.
+            uint taskid = AddTask(VRXTaskType.Queue, delegate (uint uId) { SetVolume(data, uId); });
+            TaskFinished(taskid);
         }
         else
         if (action == "synchronous data")
@@ -329,12 +329,11 @@ public class VRX : Singleton2<VRX>
     private void SetVolume(string data, uint taskid)
     {
         JsonData jsonData = JsonMapper.ToObject(data);
-        // A missing or non-integer volume returns without notifying or finishing the task.
-        if (jsonData["volume"] == null || !jsonData["volume"].IsInt)
+        // A missing or non-integer volume returns without notifying; the task is finished anyway.
+        if (!jsonData.ContainsKey("volume") || jsonData["volume"] == null || !jsonData["volume"].IsInt)
             return;
         mVolume = (int)jsonData["volume"];
         NotifyAction(VRXNotify.SetVolume, taskid);
-        TaskFinished(taskid);
     }
     
     protected void NotifyAction(VRXNotify type, uint taskid)

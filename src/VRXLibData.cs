@@ -1,4 +1,4 @@
-public struct VRXExecParam {
+public class VRXExecParam {
 	public string name;
 	public string type;
 	public string param;
@@ -17,7 +17,7 @@ public enum VRXHighlightComponentType {
 	OilLeakage
 };
 
-public struct VRXLoginData {
+public class VRXLoginData {
 	public string studentNum;
 	public string studentName;
 }
@@ -53,5 +53,58 @@ public enum VRXNotify {
 
 public enum VRXTaskType {
 	Immediate,
+	Once = Immediate,
 	Queue
 };
+
+public class VRXStep {
+	public string stepName;
+	public int currentStep;
+	public int subStep;
+}
+
+public class VRXTarget {
+	public string sceneName;
+	public VRXStep step;
+}
+
+public class VRXLimit {
+	public string sceneName;
+	public VRXStep[] steps;
+}
+
+public class VRXActionStartPlay {
+	public string lessonName;
+	public string studentName;
+	public int mode;
+	public VRXTarget target;
+	public VRXLimit[] limitList;
+}
+
+public class VRXActionSetLimit {
+	public string lessonName;
+	public int mode;
+	public VRXLimit[] limitList;
+}
+
+public class VRXSyncData {
+	public float[] quaternion;
+}
+
+/// <summary>
+/// Each index is a VRXHighlightComponentType value.
+/// </summary>
+public class VRXHighlightComponent {
+	public int[] index;
+}
+
+public class VRXTask {
+	public uint id;
+	public VRXTaskType type;
+	public System.Action<uint> action;
+	public bool actionCalled;
+	public System.Action<uint> actionFinish;
+	public bool actionFinishCalled;
+	public bool finished;
+	public int timeout;
+}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Baidu.VR.LitJson;
+using LitJson;
 
 namespace Baidu.VR {
     /// <summary>

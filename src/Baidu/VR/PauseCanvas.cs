@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Baidu.VR
+{
+    /// <summary>
+    /// The canvas shown while the lesson is paused, with the pause text.
+    /// </summary>
+    public class PauseCanvas : Singleton2<PauseCanvas>
+    {
+        public Text mText;
+
+        public void SetText(string text)
+        {
+            if (mText)
+            {
+                mText.text = text;
+            }
+        }
+
+        public void Show()
+        {
+            gameObject.SetActive(true);
+        }
+
+        public void Hide()
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}
