@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using Baidu.VR;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A clean world with SocketClient, VRX and SceneSwitch on one GameObject, as a lesson scene joins
+/// them, and the notifications VRX hands its listeners. The classroom service is a listener of the
+/// test on loopback.
+/// </summary>
+public class LessonScene : IDisposable
+{
+    protected readonly TcpListener service = new TcpListener(IPAddress.Loopback, 0);
+    protected readonly List<string> notified = new List<string>();
+    protected GameObject root;
+
+    public LessonScene()
+    {
+        EngineHost.Clear();
+        EngineHost.SetBuildScenes("Lobby", "Workshop", "Lab");
+        SocketClientSingleton.exitFlag = false;
+        service.Start();
+        SocketClientSingleton.port = ((IPEndPoint)service.LocalEndpoint).Port;
+    }
+
+    protected VRX Build<T>() where T : VRX
+    {
+        root = new GameObject("VRX");
+        root.AddComponent<SocketClient>();
+        VRX vrx = root.AddComponent<T>();
+        root.AddComponent<SceneSwitch>();
+        vrx.AddListener((type, id) => notified.Add(type + " " + id));
+        Frames(2);
+        notified.Clear();
+        return vrx;
+    }
+
+    protected static void Send(string action, string data)
+    {
+        SocketClient.Instance.ActionNotify(action, "", data);
+    }
+
+    protected static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++) EngineHost.RunFrame();
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Clear();
+        SocketClientSingleton.Instance.closeSocket();
+        service.Stop();
+    }
+}
