@@ -10,6 +10,12 @@ namespace Baidu.VR
     {
         public Text mText;
 
+        void Awake()
+        {
+            // Registers while the canvas is still active: a hidden one is not found by Instance.
+            PauseCanvas instance = Instance;
+        }
+
         public void SetText(string text)
         {
             if (mText)

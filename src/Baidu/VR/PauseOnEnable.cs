@@ -4,8 +4,8 @@ using LitJson;
 
 namespace Baidu.VR {
     /// <summary>
-    /// Pauses the game while this object is enabled and undoes it when disabled; Time.timeScale is
-    /// set to 0 but never restored here.
+    /// Pauses the game while this object is enabled and undoes it when disabled, Time.timeScale
+    /// included.
     /// </summary>
     public class PauseOnEnable : MonoBehaviour {
         public float Brightness = 0.3f;
@@ -31,6 +31,7 @@ namespace Baidu.VR {
         }
 
         void OnDisable() {
+            Time.timeScale = 1;
             if (brightnessCtrl != null) {
                 brightnessCtrl.Hide();
                 brightnessCtrl = null;
