@@ -17,7 +17,6 @@ public class LessonScene : IDisposable
 {
     protected readonly TcpListener service = new TcpListener(IPAddress.Loopback, 0);
     protected readonly List<string> notified = new List<string>();
-    protected GameObject root;
 
     public LessonScene()
     {
@@ -30,10 +29,22 @@ public class LessonScene : IDisposable
 
     protected VRX Build<T>() where T : VRX
     {
-        root = new GameObject("VRX");
+        GameObject root = new GameObject("VRX");
         root.AddComponent<SocketClient>();
         VRX vrx = root.AddComponent<T>();
         root.AddComponent<SceneSwitch>();
+        return Join(vrx);
+    }
+
+    /// <summary>The lesson scene as the example joins it, with the lock screen and pause handler.</summary>
+    protected VRX BuildExample(string lesson = "")
+    {
+        Classroom.ClassroomSocketClient.lesson = lesson;
+        return Join(Classroom.Program.BuildLesson());
+    }
+
+    VRX Join(VRX vrx)
+    {
         vrx.AddListener((type, id) => notified.Add(type + " " + id));
         Frames(2);
         notified.Clear();
