@@ -55,9 +55,10 @@ public class VRXSceneTest : MonoBehaviour
             for (int i = 0; i < mMaxPerPageCount && sceneIndex < sceneCount; i++)
             {
                 string name = System.IO.Path.GetFileNameWithoutExtension(UnityEngine.SceneManagement.SceneUtility.GetScenePathByBuildIndex(sceneIndex));
-                // The clone has no parent, so the position and scale set below are in world space,
-                // not relative to the page object.
+                // The clone is put under its page, so the position and scale set below are relative
+                // to the page object.
                 GameObject item = (GameObject)GameObject.Instantiate(mSceneItem, info.parent.transform.position, info.parent.transform.rotation);
+                item.transform.parent = info.parent.transform;
                 item.transform.localPosition = new Vector3(0, y, 0);
                 item.transform.localScale = new Vector3(1, 1, 1);
                 if (item)

@@ -56,9 +56,9 @@ public class VRXTester : MonoBehaviour
     public void SyncData(Vector3 angle)
     {
         Quaternion quat = Quaternion.Euler(angle.x, angle.y, angle.z);
-        // The F format uses the current culture, so a comma decimal separator would produce
-        // invalid JSON.
-        string data = string.Format("{{\"quaternion\":[{0:F},{1:F},{2:F},{3:F}]}}",quat.x, quat.y, quat.z, quat.w);
+        // Formatted in the invariant culture, so the decimal separator is always a point, as JSON
+        // needs.
+        string data = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{{\"quaternion\":[{0:F},{1:F},{2:F},{3:F}]}}",quat.x, quat.y, quat.z, quat.w);
         Singleton2<Baidu.VR.SocketClient>.Instance.ActionNotify("synchronous data", "", data);
     }
 
