@@ -150,7 +150,7 @@ namespace UnityEngine
 
     public class CanvasRenderer : Component
     {
-        public Material material;
+        internal Material material;
         public Material GetMaterial() { return material; }
     }
 }

@@ -24,8 +24,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (obj is GameObject go) go.DestroyTree();
-            else if (obj is Component c && c) { c.gameObject.components.Remove(c); c.DestroyComponent(); }
+            ((GameObject)obj).DestroyTree();
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -93,7 +92,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        internal virtual void DestroyComponent() { destroyed = true; }
         internal virtual Component Copy() { return (Component)MemberwiseClone(); }
     }
 
@@ -145,7 +143,7 @@ namespace UnityEngine
             all.Add(this);
         }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get { return !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
@@ -196,7 +194,7 @@ namespace UnityEngine
             foreach (Component c in go.components)
                 if (c is MonoBehaviour mb && mb.awoken) mb.Call("OnDestroy");
             foreach (Transform child in go.transform.children.ToArray()) DestroyChildren(child.gameObject);
-            foreach (Component c in go.components) c.DestroyComponent();
+            foreach (Component c in go.components) c.destroyed = true;
             go.destroyed = true;
             all.Remove(go);
         }

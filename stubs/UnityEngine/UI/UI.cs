@@ -15,7 +15,7 @@ namespace UnityEngine.UI
 
     public class Dropdown : MonoBehaviour
     {
-        public readonly List<string> options = new List<string>();
+        internal readonly List<string> options = new List<string>();
         public int value;
         public void AddOptions(List<string> options) { this.options.AddRange(options); }
     }
