@@ -92,7 +92,9 @@ namespace Baidu.VR
             }
             catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is JsonException)
             {
-                Console.Error.WriteLine("Classroom service connection ended: " + e.Message);
+                // Said only when the connection was not closed here.
+                if (mClient != null)
+                    Console.Error.WriteLine("Classroom service connection ended: " + e.Message);
             }
         }
 
