@@ -59,7 +59,7 @@ namespace Classroom
             return vrx;
         }
 
-        static GameObject Child(GameObject parent, string name)
+        public static GameObject Child(GameObject parent, string name)
         {
             GameObject child = new GameObject(name);
             child.transform.parent = parent.transform;

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using Baidu.VR;
+using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +19,8 @@ public class LessonScene : IDisposable
 {
     protected readonly TcpListener service = new TcpListener(IPAddress.Loopback, 0);
     protected readonly List<string> notified = new List<string>();
+    protected TcpClient peer;
+    protected StreamReader fromLesson;
 
     public LessonScene()
     {
@@ -61,10 +65,30 @@ public class LessonScene : IDisposable
         for (int i = 0; i < count; i++) EngineHost.RunFrame();
     }
 
+    /// <summary>Runs frames until the condition holds, for two seconds at most.</summary>
+    protected static void FramesUntil(Func<bool> condition)
+    {
+        for (int i = 0; i < 200 && !condition(); i++) { System.Threading.Thread.Sleep(10); Frames(1); }
+    }
+
+    /// <summary>Accepts the lesson's connection to the service and reads its connect line.</summary>
+    protected void AcceptLesson()
+    {
+        peer = service.AcceptTcpClient();
+        fromLesson = new StreamReader(peer.GetStream());
+        Assert.Equal("connect", (string)JsonMapper.ToObject(fromLesson.ReadLine())["action"]);
+    }
+
+    protected void SendToLesson(string line)
+    {
+        new StreamWriter(peer.GetStream()) { AutoFlush = true }.WriteLine(line);
+    }
+
     public void Dispose()
     {
         EngineHost.Clear();
         SocketClientSingleton.Instance.closeSocket();
+        peer?.Dispose();
         service.Stop();
     }
 }

@@ -1,5 +1,3 @@
-using System.IO;
-using System.Net.Sockets;
 using System.Threading;
 using Baidu.VR;
 using LitJson;
@@ -34,9 +32,7 @@ public class LockTests : LessonScene
     public void PauseShowsTheLockScreenAndOnlyAnExecParamWithATypeUnlocks()
     {
         VRX vrx = BuildExample();
-        using TcpClient peer = service.AcceptTcpClient();
-        StreamReader reader = new StreamReader(peer.GetStream());
-        reader.ReadLine();
+        AcceptLesson();
         Send("pause play", "{}");
         Frames(1);
         Assert.True(LockScreen(vrx).activeSelf);
@@ -53,8 +49,8 @@ public class LockTests : LessonScene
         Frames(1);
         Assert.False(LockScreen(vrx).activeSelf);
         Assert.Equal(new[] { "Pause 2", "Resume 3", "SetLimitList 0", "Pause 4", "StartPlay 4", "Resume 5", "ExecParam 6", "Resume 7", "ExecParam 7" }, notified);
-        Assert.Equal(2, (int)JsonMapper.ToObject(reader.ReadLine())["status"]);
-        Assert.Equal(2, (int)JsonMapper.ToObject(reader.ReadLine())["status"]);
+        Assert.Equal(2, (int)JsonMapper.ToObject(fromLesson.ReadLine())["status"]);
+        Assert.Equal(2, (int)JsonMapper.ToObject(fromLesson.ReadLine())["status"]);
     }
 
     [Fact]
@@ -83,16 +79,14 @@ public class LockTests : LessonScene
     [Fact]
     public void LockLessonReportsStatusTwoOnce()
     {
-        VRX vrx = BuildExample("Lock");
-        using TcpClient peer = service.AcceptTcpClient();
-        StreamReader reader = new StreamReader(peer.GetStream());
-        reader.ReadLine();
+        BuildExample("Lock");
+        AcceptLesson();
         Send("pause play", "{}");
         Frames(3);
         Send("resume play", "{}");
         Send("pause play", "{}");
         Frames(5);
-        JsonData report = JsonMapper.ToObject(reader.ReadLine());
+        JsonData report = JsonMapper.ToObject(fromLesson.ReadLine());
         Assert.Equal(new object[] { "Lock", 2 }, new object[] { (string)report["lessonName"], (int)report["status"] });
         Thread.Sleep(50);
         Assert.Equal(0, peer.Available);

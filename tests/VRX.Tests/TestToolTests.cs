@@ -4,16 +4,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Classroom.Program;
 
 public class TestToolTests : LessonScene
 {
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.parent = parent.transform;
-        return child;
-    }
-
     static void Click(VRXSceneItem item, bool isOn)
     {
         item.mCheck.isOn = isOn;

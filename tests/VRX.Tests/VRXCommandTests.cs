@@ -1,5 +1,3 @@
-using System.IO;
-using System.Net.Sockets;
 using System.Threading;
 using Baidu.VR;
 using LitJson;
@@ -192,17 +190,13 @@ public class VRXCommandTests : LessonScene
     public void ServiceCommandsReachVRXAndReportsReachTheService()
     {
         VRX vrx = Build<VRX>();
-        using TcpClient peer = service.AcceptTcpClient();
-        StreamReader reader = new StreamReader(peer.GetStream());
-        StreamWriter writer = new StreamWriter(peer.GetStream()) { AutoFlush = true };
-        Assert.Equal("connect", (string)JsonMapper.ToObject(reader.ReadLine())["action"]);
-
-        writer.WriteLine("{\"action\":\"set volume\",\"data\":{\"volume\":55}}");
-        for (int i = 0; i < 200 && notified.Count == 0; i++) { Thread.Sleep(10); Frames(1); }
+        AcceptLesson();
+        SendToLesson("{\"action\":\"set volume\",\"data\":{\"volume\":55}}");
+        FramesUntil(() => notified.Count > 0);
         Assert.Equal(new[] { "SetVolume 2" }, notified);
 
         vrx.ReportStatus("step 1", 1);
-        JsonData report = JsonMapper.ToObject(reader.ReadLine());
+        JsonData report = JsonMapper.ToObject(fromLesson.ReadLine());
         Assert.Equal(new object[] { "report", "", "Lobby", "step 1", 1 },
             new object[] { (string)report["action"], (string)report["lessonName"], (string)report["sceneName"], (string)report["title"], (int)report["status"] });
     }
@@ -212,9 +206,9 @@ public class VRXCommandTests : LessonScene
     {
         Build<VRX>();
         SocketClient.Instance.debug = false;
-        using TcpClient peer = service.AcceptTcpClient();
-        new StreamWriter(peer.GetStream()) { AutoFlush = true }.WriteLine("{\"action\":\"exit\"}");
-        for (int i = 0; i < 200 && !EngineHost.QuitCalled; i++) { Thread.Sleep(10); Frames(1); }
+        AcceptLesson();
+        SendToLesson("{\"action\":\"exit\"}");
+        FramesUntil(() => EngineHost.QuitCalled);
         Assert.True(EngineHost.QuitCalled);
     }
 }
