@@ -148,9 +148,9 @@ namespace UnityEngine
         public Material material;
     }
 
+    /// <summary>Nothing is rendered here, so a canvas renderer holds no material.</summary>
     public class CanvasRenderer : Component
     {
-        internal Material material;
-        public Material GetMaterial() { return material; }
+        public Material GetMaterial() { return null; }
     }
 }
