@@ -77,6 +77,15 @@ public class LockTests : LessonScene
     }
 
     [Fact]
+    public void ALockScreenActiveOnLoadKeepsBrightnessShown()
+    {
+        new GameObject("Brightness").AddComponent<Brightness>().mMat = new Material();
+        new GameObject("LockScreen").AddComponent<PauseOnEnable>();
+        Frames(1);
+        Assert.Equal(new object[] { true, 0.3f }, new object[] { Brightness.Instance.gameObject.activeSelf, Shown() });
+    }
+
+    [Fact]
     public void LockLessonReportsStatusTwoOnce()
     {
         BuildExample("Lock");

@@ -42,8 +42,10 @@ namespace Baidu.VR
 
         void Start()
         {
-            // The object starts hidden. Show() makes it visible when the first node is added.
-            gameObject.SetActive(false);
+            // The object starts hidden unless a node was added before Start. Show() makes it visible
+            // when the first node is added.
+            if (_brightnessNodes == null || _brightnessNodes.Count == 0)
+                gameObject.SetActive(false);
         }
 
         void LateUpdate()
@@ -57,27 +59,37 @@ namespace Baidu.VR
             }
         }
 
+        // Called from a controller's finalizer, on the finalizer thread, so the list is locked here
+        // and in CheckRemoved.
         private void AddRemoveIndex(int index)
         {
-            if (RemoveIndex == null)
+            lock (this)
             {
-                RemoveIndex = new List<int>();
+                if (RemoveIndex == null)
+                {
+                    RemoveIndex = new List<int>();
+                }
+                RemoveIndex.Add(index);
             }
-            RemoveIndex.Add(index);
         }
         private void CheckRemoved()
         {
-            if (RemoveIndex != null && RemoveIndex.Count > 0)
+            lock (this)
             {
-                if(_brightnessNodes != null)
+                if (RemoveIndex != null && RemoveIndex.Count > 0)
                 {
-                    foreach (int index in RemoveIndex) 
+                    if(_brightnessNodes != null)
                     {
-                        _brightnessNodes.Remove(index);
-                        _brightnessChanged = true;
+                        foreach (int index in RemoveIndex) 
+                        {
+                            _brightnessNodes.Remove(index);
+                            _brightnessChanged = true;
+                        }
+                        if (_brightnessNodes.Count == 0)
+                            Hide();
                     }
+                    RemoveIndex.Clear();
                 }
-                RemoveIndex.Clear();
             }
         }
 
