@@ -80,13 +80,11 @@ namespace Baidu.VR
                 {
                     if(_brightnessNodes != null)
                     {
+                        // RemoveNode hides the object once the last node is gone.
                         foreach (int index in RemoveIndex) 
                         {
-                            _brightnessNodes.Remove(index);
-                            _brightnessChanged = true;
+                            RemoveNode(index);
                         }
-                        if (_brightnessNodes.Count == 0)
-                            Hide();
                     }
                     RemoveIndex.Clear();
                 }
