@@ -52,8 +52,7 @@ public enum VRXNotify {
 };
 
 public enum VRXTaskType {
-	Immediate,
-	Once = Immediate,
+	Once,
 	Queue
 };
 
