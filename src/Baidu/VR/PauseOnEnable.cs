@@ -54,14 +54,12 @@ namespace Baidu.VR {
         }
 
         void Report(int status){
-            var root = (
-                new JsonData {
-                    ["action"] = "report",
-                    ["lessonName"] = SocketClient.Instance.lessonName,
-                    ["sceneName"] = SceneSwitch.Instance.GetCurSceneName(),
-                    ["status"] = status
-                }
-            );
+            var root = new JsonData {
+                ["action"] = "report",
+                ["lessonName"] = SocketClient.Instance.lessonName,
+                ["sceneName"] = SceneSwitch.Instance.GetCurSceneName(),
+                ["status"] = status
+            };
             string msg = root.ToJson();
             SocketClientSingleton.Instance.reportStatus(msg);
         }
