@@ -85,7 +85,7 @@ public class VRXSceneTest : MonoBehaviour
     {
         for(int i = 0; i < pages.Count; i++)
         {
-            pages[i].parent.SetActive(i == pageIndex ? true : false);
+            pages[i].parent.SetActive(i == pageIndex);
         }
     }
 
