@@ -153,7 +153,7 @@ public class VRX : Singleton2<VRX>
         else
         if (action == "extra data")
         {
-            uint taskid = AddTask(VRXTaskType.Queue, delegate (uint uId) { OnExtradata(data, uId); });
+            uint taskid = AddTask(VRXTaskType.Queue, delegate (uint uId) { OnExtraData(data, uId); });
             if (mFinishExtraData)
                 TaskFinished(taskid);
         }
@@ -286,7 +286,7 @@ public class VRX : Singleton2<VRX>
         NotifyAction(VRXNotify.ResetAngle, taskid);
     }
 
-    private void OnExtradata(string data, uint taskid)
+    private void OnExtraData(string data, uint taskid)
     {
         mExtraData = data;
         NotifyAction(VRXNotify.ExtraData, taskid);
